@@ -1,0 +1,14 @@
+using System.Windows;
+using System.Xml.Serialization;
+
+using Ralvanex.Products.SmartSignage.Settings;
+
+namespace Ralvanex.Products.SmartSignage
+{
+    /// <summary>
+    /// App.xaml の相互作用ロジック
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}
