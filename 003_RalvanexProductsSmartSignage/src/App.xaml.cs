@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Xml.Serialization;
 
-using Ralvanex.Products.SmartSignage.Settings;
-
 namespace Ralvanex.Products.SmartSignage
 {
     /// <summary>

@@ -4,9 +4,6 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Media.Animation;
 
-using Ralvanex.Products.SmartSignage.Classes;
-using Ralvanex.Products.SmartSignage.Settings;
-
 namespace Ralvanex.Products.SmartSignage
 {
     /// <summary>

@@ -11,7 +11,6 @@ using Ralvanex.Products.Fdse.Transition;
 using Ralvanex.Products.Fdse.Addon;
 using Ralvanex.Products.Fdse.Addon.Ralvanex;
 using System.Security.Policy;
-using Ralvanex.Products.Fdse.Controls;
 using System.Windows.Threading;
 using Transitionals.Controls;
 
