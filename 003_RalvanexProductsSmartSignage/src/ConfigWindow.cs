@@ -137,6 +137,7 @@ namespace Ralvanex.Products.SmartSignage
           mainWindow.ChangeWindowInfo();
           mainWindow.ChangeTransitionTypeOrTime();
           mainWindow.ChangeStretch();
+          mainWindow.ChangeInterval();
           mainWindow.ChangeIsMediaPlayToEnd();
           mainWindow.SetBackground();
           mainWindow.SetMute();

@@ -83,6 +83,11 @@ namespace Ralvanex.Products.SmartSignage
             this._manipurator.DefaultStretch = this._basicConfig.Stretch;
         }
 
+        internal void ChangeInterval()
+        {
+            this._manipurator.DefaultInterval = this._basicConfig.DefaultInterval;
+        }
+
         internal void ChangeDataDirectory()
         {
             this._manipurator.DataDirectory = this._basicConfig.DataFolder;
