@@ -70,6 +70,23 @@ namespace SmartSignage.Tests
         }
 
         [Fact]
+        public void AnotherFolderIsListedAtTheNextUpdate()
+        {
+            using (var first = new TempFolder())
+            using (var second = new TempFolder())
+            {
+                first.Write("a.jpg", "a");
+                var b = second.Write("b.jpg", "b");
+                var updater = new ContentUpdater(first.Path, Images);
+                updater.Update();
+
+                updater.ChangeDirectory(second.Path);
+
+                Assert.Equal(b, updater.Update().List.Single().Path);
+            }
+        }
+
+        [Fact]
         public void AChangedListedFileGetsItsNewHashWithoutARebuild()
         {
             using (var folder = new TempFolder())

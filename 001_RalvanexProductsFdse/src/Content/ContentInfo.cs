@@ -60,7 +60,7 @@ namespace Ralvanex.Products.Fdse.Content
             }
             foreach (var ex in _extensions)
             {
-                var reg = new Regex(ex.Value, RegexOptions.IgnoreCase);
+                var reg = new Regex("^(" + ex.Value + ")$", RegexOptions.IgnoreCase);
                 if (reg.IsMatch(extension))
                 {
                     return ex.Key;

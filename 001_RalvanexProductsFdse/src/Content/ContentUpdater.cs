@@ -130,7 +130,7 @@ namespace Ralvanex.Products.Fdse.Content
                 return;
             }
 
-            LastEventOnDirectory = System.Environment.TickCount;
+            LastEventOnDirectory = Utilities.TickCount;
         }
 
         void _watcher_Changed(object sender, FileSystemEventArgs e)
@@ -183,7 +183,7 @@ namespace Ralvanex.Products.Fdse.Content
                     return;
                 }
             }
-            LastEventOnDirectory = System.Environment.TickCount;
+            LastEventOnDirectory = Utilities.TickCount;
         }
 
         public void WatchStart()
@@ -203,7 +203,7 @@ namespace Ralvanex.Products.Fdse.Content
 
         /// <summary>
         /// Pending update files in the new folder are swapped in before the previous watching state
-        /// is restored.
+        /// is restored. A folder other than the list's is read at the next Update.
         /// </summary>
         public void ChangeDirectory(string directory)
         {
@@ -212,6 +212,12 @@ namespace Ralvanex.Products.Fdse.Content
 
             _directory = directory;
             ReplaceUpdateFilesToFiles(_directory);
+
+            // While the list in hand is another folder's, the next Update rebuilds it.
+            if (string.Compare(directory, _content.Directory, true) != 0)
+            {
+                LastEventOnDirectory = Utilities.TickCount;
+            }
 
             _watcher.Path = _directory;
 
@@ -236,7 +242,7 @@ namespace Ralvanex.Products.Fdse.Content
                 {
                     // Stamped before rescanning, so an event arriving during the rescan is newer
                     // and causes another rebuild on the next call.
-                    LastUpdate = System.Environment.TickCount;
+                    LastUpdate = Utilities.TickCount;
 
                     ReplaceUpdateFilesToFiles(_directory);
 

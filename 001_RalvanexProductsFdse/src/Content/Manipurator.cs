@@ -412,7 +412,7 @@ namespace Ralvanex.Products.Fdse.Content
             // The built-in clip clock starts here, so with the default 180 seconds the first clip
             // is due about 180000 ms after Start.
             this._lastTicks.PlayedInternalContent
-                = Environment.TickCount;
+                = Utilities.TickCount;
 
             // Polls every 10 ms; actual switching is governed by DefaultInterval against
             // TickCount. MediaChanged starts at 0 and TickCount counts milliseconds since boot, so
@@ -439,7 +439,7 @@ namespace Ralvanex.Products.Fdse.Content
 
             // Milliseconds, as is MediaChanged. With DefaultInterval 10, the switch happens once
             // more than 10000 ms have passed since the last one.
-            long nowTicks = Environment.TickCount;
+            long nowTicks = Utilities.TickCount;
 
             // 表示切り替え周期
             if( nowTicks - this._lastTicks.MediaChanged
@@ -473,7 +473,7 @@ namespace Ralvanex.Products.Fdse.Content
                 }
                 // Reset even when nothing was switched, so the next check is a full interval
                 // later.
-                this._lastTicks.MediaChanged = Environment.TickCount;
+                this._lastTicks.MediaChanged = Utilities.TickCount;
             }
 
             // 再生タイムアウト
@@ -487,7 +487,7 @@ namespace Ralvanex.Products.Fdse.Content
 
                     // 強制的に次のメディアを表示させる
                     this.SetCurrentMedia( );
-                    this._lastTicks.MediaChanged = Environment.TickCount;
+                    this._lastTicks.MediaChanged = Utilities.TickCount;
                 }
             }
 
@@ -609,7 +609,7 @@ namespace Ralvanex.Products.Fdse.Content
                 long elapsedTicks = this._lastTicks.PlayedInternalContent
                     + internalContentIntervalTicks;
                 // 現在の経過時間
-                long nowTicks = Environment.TickCount;
+                long nowTicks = Utilities.TickCount;
             
                 // 組み込みコンテンツを有効...かつ経過時間を超えていたら
                 if( this.DefaultInternalContentEnabled
@@ -760,7 +760,7 @@ namespace Ralvanex.Products.Fdse.Content
                 return;
             }
 
-            long nowTicks = Environment.TickCount;
+            long nowTicks = Utilities.TickCount;
 
 
             // 最後の表示から経過時間を入力
@@ -795,7 +795,7 @@ namespace Ralvanex.Products.Fdse.Content
         }
 
         /// <summary>
-        /// Both hold Environment.TickCount readings in milliseconds.
+        /// Both hold Utilities.TickCount readings in milliseconds.
         /// </summary>
         private class LastTicks
         {
@@ -1067,7 +1067,7 @@ namespace Ralvanex.Products.Fdse.Content
             {
                 get
                 {
-                    long nowTicks = Environment.TickCount;
+                    long nowTicks = Utilities.TickCount;
                     if( nowTicks > this._startTicks
                         + this.Time * 1000 )
                     {
@@ -1084,7 +1084,7 @@ namespace Ralvanex.Products.Fdse.Content
             public void Start( )
             {
                 this.Enabled = true;
-                this._startTicks = Environment.TickCount;
+                this._startTicks = Utilities.TickCount;
             }
             public void Stop( )
             {

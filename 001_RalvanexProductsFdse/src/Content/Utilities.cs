@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -36,23 +37,23 @@ namespace Ralvanex.Products.Fdse.Content
                 {
                     // FileShare.Read lets other readers keep the file open; a writer holding it
                     // makes the open throw, giving an empty result.
-                    var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-
                     byte[] hashBytes;
-                    switch (hashType)
+                    using (var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
-                        case HashTypes.Sha1:
-                            var sha1 = new SHA1CryptoServiceProvider();
-                            hashBytes = sha1.ComputeHash(fs);
-                            break;
-                        // Every value other than Sha1 is hashed with MD5.
-                        default:
-                            var md5 = new MD5CryptoServiceProvider();
-                            hashBytes = md5.ComputeHash(fs);
-                            break;
+                        switch (hashType)
+                        {
+                            case HashTypes.Sha1:
+                                var sha1 = new SHA1CryptoServiceProvider();
+                                hashBytes = sha1.ComputeHash(fs);
+                                break;
+                            // Every value other than Sha1 is hashed with MD5.
+                            default:
+                                var md5 = new MD5CryptoServiceProvider();
+                                hashBytes = md5.ComputeHash(fs);
+                                break;
+                        }
                     }
 
-                    fs.Close();
                     hashString = System.BitConverter.ToString(hashBytes).Replace("-", "");
                 }
             }
@@ -62,6 +63,15 @@ namespace Ralvanex.Products.Fdse.Content
             }
 
             return hashString;
+        }
+
+        /// <summary>
+        /// Milliseconds from the monotonic clock. Unlike Environment.TickCount, it does not wrap
+        /// to negative values after about 24.9 days of uptime.
+        /// </summary>
+        public static long TickCount
+        {
+            get { return Stopwatch.GetTimestamp() / (Stopwatch.Frequency / 1000); }
         }
 
         public static string GetMd5HashStringFromFile(string filePath)

@@ -284,9 +284,9 @@ namespace Ralvanex.Products.Fdse.Shell
             for( int j = 1; j < 100 + 1; j++ )
             {
                 Random rand = new Random( j );
-                rand.Next( 1001, 1000000000 );
+                int r = rand.Next( 1001, 1000000000 );
 
-                string v = Path.Combine( dirName, string.Format( "{0}{1}{2}", fileName, j, ext ) );
+                string v = Path.Combine( dirName, string.Format( "{0}{1}{2}", fileName, r, ext ) );
                 if( !File.Exists( v ) )
                 {
                     return v;

@@ -149,7 +149,9 @@ namespace Ralvanex.Products.Fdse.Addon.Ralvanex
             Storyboard storyboard = this.GetStoryboard();
             if (storyboard != null)
             {
-                // Attached before any Start so the finish of the first run is also reported.
+                // Attached before any Start so the finish of the first run is also reported, and
+                // only once when the control is loaded again.
+                storyboard.Completed -= new EventHandler(this.Storyboard_Completed);
                 storyboard.Completed += new EventHandler(this.Storyboard_Completed);
                 // A host listening to Loaded decides when to call Start; with no listener the
                 // animation starts by itself.
