@@ -78,8 +78,9 @@ namespace Ralvanex.Products.SmartSignage
                 folderInfo.Name = Path.GetFileName(folderPath);
                 folderInfo.ImagePath = "Images/user_folder.png";
             }
-            // ドライブ
-            else if (String.Compare(folderPath, Path.GetPathRoot(folderPath), true) == 0)
+            // ドライブ (the root of a network share starts with a backslash, not a drive letter,
+            // and is shown as an ordinary folder)
+            else if (String.Compare(folderPath, Path.GetPathRoot(folderPath), true) == 0 && folderPath[0] != '\\')
             {
                 // GetDriveInfo returns a fresh object, so FullPath must be set again afterwards or
                 // it stays null.

@@ -486,8 +486,9 @@ namespace Ralvanex.Products.SmartSignage
                     try
                     {
                         // The trailing separators are trimmed so "C:\Foo\" and "C:\Foo" resolve to
-                        // the same FullName.
-                        path = path.TrimEnd('\\');
+                        // the same FullName; the root keeps its own, so "C:\" stays the drive's root.
+                        string root = System.IO.Path.GetPathRoot(path);
+                        path = root + path.Substring(root.Length).TrimEnd('\\');
                         // とりあえずテキストボックスに入ったPathを表示してみる。
                         DirectoryInfo di = new DirectoryInfo(path);
                         if (di.Exists)
