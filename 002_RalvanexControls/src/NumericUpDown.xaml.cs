@@ -124,6 +124,11 @@ namespace Ralvanex.Controls
         public event ValueChangedEventHandler ValueChanged;
 
         /// <summary>
+        /// Set while text typed into the box is applied, so that the text is not rewritten.
+        /// </summary>
+        private bool _isTyping;
+
+        /// <summary>
         /// コンストラクタです。
         /// </summary>
         public NumericUpDown()
@@ -187,7 +192,7 @@ namespace Ralvanex.Controls
             {
                 // Setting the property raises no change callback when the coerced value equals the
                 // current one. Formatting here still rewrites the text box, so an out-of-range
-                // entry that clamps to the value already held is shown as that value.
+                // value set in code that clamps to the value already held is shown as that value.
                 SetValue(NumericUpDown.ValueProperty,value);
                 SetToTextBox(Value);
             }
@@ -313,7 +318,9 @@ namespace Ralvanex.Controls
         {
             // Builds a custom numeric format with one zero per decimal place. For example,
             // DecimalPlaces 3 gives "0.000", and 1.23456 is shown as "1.235". With 0 places there
-            // is no decimal point, and the value is rounded to a whole number.
+            // is no decimal point, and the value is rounded to a whole number. Text being typed
+            // stays as it is until the box loses focus.
+            if(_isTyping)return;
             int round=DecimalPlaces;
             string roundBit="0";
             if(round>0)
@@ -372,6 +379,16 @@ namespace Ralvanex.Controls
         private static void OnValuablePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             NumericUpDown control = d as NumericUpDown;
+            // Every change of the stored value is reported once, from typing, the buttons or code,
+            // even when the formatted text stays the same. NewValue is the clamped result; for
+            // example, typing 150 with Maximum 100 reports 100.
+            if (control.ValueChanged!=null)
+            {
+                ValueChangedEventArgs arg=new ValueChangedEventArgs();
+                arg.OldValue=e.OldValue;
+                arg.NewValue=e.NewValue;
+                control.ValueChanged(control, arg);
+            }
             // Bindings, styles and SetValue calls skip the CLR setter, so this callback keeps the
             // text box in step for those paths.
             control.SetToTextBox((double)e.NewValue);
@@ -494,7 +511,7 @@ namespace Ralvanex.Controls
 
         /// <summary>
         /// 増減させる値を調整します。
-        /// double 以外の場合は1,Maximumを越える場合はMaximum,Minimumより小さい場合はMinimumの値に調整されます。
+        /// double 以外の場合は1,Maximum と Minimum の差を越える場合はその差,負の値は0に調整されます。
         /// </summary>
         /// <param name="d">このメソッドが関連付けられている DependencyObject。</param>
         /// <param name="baseValue">調整前の値。</param>
@@ -507,10 +524,11 @@ namespace Ralvanex.Controls
                 double value = (double)baseValue;
                 double max = (double)d.GetValue(NumericUpDown.MaximumProperty);
                 double min = (double)d.GetValue(NumericUpDown.MinimumProperty);
-                // Increment is kept inside the value range. For example, Minimum 0, Maximum 100
-                // and Increment 150 give 100; Minimum 5 and Increment 1 give 5.
-                value = (value > max) ? max : value;
-                value = (value < min) ? min : value;
+                // Increment is kept between 0 and the width of the value range. For example,
+                // Minimum 0, Maximum 100 and Increment 150 give 100; Minimum 5 and Increment 1
+                // give 1.
+                value = (value > max - min) ? max - min : value;
+                value = (value < 0) ? 0 : value;
                 return value;
             }
             // Any base value that is not a double becomes a step of 1.
@@ -549,29 +567,22 @@ namespace Ralvanex.Controls
             double v;
             // double.TryParse and ToString(format) both use the current culture, so text written
             // by SetToTextBox parses back here.
+            // Text that does not parse, including an empty box or a lone sign, leaves Value as it
+            // is. The text is not rewritten while it is typed, so the caret stays in place;
+            // OnValuablePropertyChanged raises ValueChanged.
             if (double.TryParse(textbox.Text, out v))
             {
-                double old=Value;
-                // This setter rewrites textBox1.Text, which raises TextChanged again before this
-                // call returns. The inner call parses the formatted text, sets the same value and
-                // raises ValueChanged with equal old and new values.
+                _isTyping=true;
                 Value=v;
-                if (ValueChanged!=null)
-                {
-                    ValueChangedEventArgs arg=new ValueChangedEventArgs();
-                    arg.OldValue=old;
-                    // Read back from Value, not v, so the event carries the clamped result. For
-                    // example, typing 150 with Maximum 100 reports 100.
-                    arg.NewValue = Value;
-                    ValueChanged(sender, arg);
-                }
+                _isTyping=false;
             }
-            else
-            {
-                // Text that does not parse, including an empty box or a lone sign, is replaced at
-                // once by the current Value in its display format.
-                SetToTextBox(Value);
-            }
+        }
+
+        private void textBox1_LostFocus(object sender, RoutedEventArgs e)
+        {
+            // The typed text, or text that did not parse, is replaced by the current Value in its
+            // display format.
+            SetToTextBox(Value);
         }
     }
 }
