@@ -38,28 +38,23 @@ namespace Ralvanex.Products.SmartSignage
             {
                 base.WindowState = this._basicConfig.WindowState;
             }
-            double left = base.Left;
-            if (left != this._basicConfig.Left)
+            if (base.Left != this._basicConfig.Left)
             {
                 base.Left = this._basicConfig.Left;
             }
-            double top = base.Top;
-            if (top != this._basicConfig.Top)
+            if (base.Top != this._basicConfig.Top)
             {
                 base.Top = this._basicConfig.Top;
             }
-            double width = base.Width;
-            if (width != this._basicConfig.Width)
+            if (base.Width != this._basicConfig.Width)
             {
                 base.Width = this._basicConfig.Width;
             }
-            double height = base.Height;
-            if (height != this._basicConfig.Height)
+            if (base.Height != this._basicConfig.Height)
             {
                 base.Height = this._basicConfig.Height;
             }
-            bool topmost = base.Topmost;
-            if (topmost != this._basicConfig.TopMost)
+            if (base.Topmost != this._basicConfig.TopMost)
             {
                 base.Topmost = this._basicConfig.TopMost;
             }
@@ -135,19 +130,13 @@ namespace Ralvanex.Products.SmartSignage
         private string _manipurator_EmptyDataDirectory()
         {
             FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog(this);
-            bool? flag = folderBrowserDialog.ShowDialog();
-            string result;
-            if (flag == true)
+            if (folderBrowserDialog.ShowDialog() == true)
             {
                 string currentFolder = folderBrowserDialog.CurrentFolder;
                 this._basicConfig.DataFolder = currentFolder;
-                result = currentFolder;
+                return currentFolder;
             }
-            else
-            {
-                result = string.Empty;
-            }
-            return result;
+            return string.Empty;
         }
 
         internal void SetBackground()
@@ -155,8 +144,7 @@ namespace Ralvanex.Products.SmartSignage
             BrushConverter brushConverter = new BrushConverter();
             // BackgroundColor must be a string that BrushConverter can turn into a solid color;
             // otherwise this conversion or the cast throws.
-            SolidColorBrush solidColorBrush = (SolidColorBrush)brushConverter.ConvertFromString(this._basicConfig.BackgroundColor);
-            this.MainElement.Background = solidColorBrush;
+            this.MainElement.Background = (SolidColorBrush)brushConverter.ConvertFromString(this._basicConfig.BackgroundColor);
         }
 
         internal void ChangeTransitionTypeOrTime()
@@ -178,8 +166,7 @@ namespace Ralvanex.Products.SmartSignage
 
         internal void SetProductDisplayName()
         {
-            string productName = this.GetProductName();
-            base.DataContext = new { ProductName = "Ralvanex " + productName };
+            base.DataContext = new { ProductName = "Ralvanex " + this.GetProductName() };
         }
 
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
@@ -219,23 +206,20 @@ namespace Ralvanex.Products.SmartSignage
 
         protected override void OnManipulationDelta(ManipulationDeltaEventArgs e)
         {
-            ManipulationDelta deltaManipulation = e.DeltaManipulation;
             if (!this._basicConfig.Fixed)
             {
-                Vector expansion = deltaManipulation.Expansion;
-                double x2 = expansion.X;
-                double y2 = deltaManipulation.Expansion.Y;
-                double num = base.Width + x2;
+                Vector expansion = e.DeltaManipulation.Expansion;
+                double width = base.Width + expansion.X;
                 // A touch expansion is applied only when it changes the size and keeps it within
                 // MinWidth..MaxWidth. A step that would go out of range is dropped, not clamped.
-                if (num != base.Width && num >= base.MinWidth && num <= base.MaxWidth)
+                if (width != base.Width && width >= base.MinWidth && width <= base.MaxWidth)
                 {
-                    base.Width += x2;
+                    base.Width += expansion.X;
                 }
-                double num2 = base.Height + y2;
-                if (num2 != base.Height && num2 >= base.MinHeight && num2 <= base.MaxHeight)
+                double height = base.Height + expansion.Y;
+                if (height != base.Height && height >= base.MinHeight && height <= base.MaxHeight)
                 {
-                    base.Height += y2;
+                    base.Height += expansion.Y;
                 }
             }
             e.Handled = true;
@@ -410,14 +394,13 @@ namespace Ralvanex.Products.SmartSignage
         }
 
         /// <summary>
-        /// The duration is given in milliseconds despite the parameter name. A new storyboard
-        /// replaces any running fade on UIGrid, so a fade-in can interrupt a fade-out partway
-        /// through.
+        /// A new storyboard replaces any running fade on UIGrid, so a fade-in can interrupt a
+        /// fade-out partway through.
         /// </summary>
-        private void FadeControlElements(double fromOpacity, double toOpacity, double durationTicks)
+        private void FadeControlElements(double fromOpacity, double toOpacity, double durationMilliseconds)
         {
             Storyboard storyboard = new Storyboard();
-            DoubleAnimation doubleAnimation = new DoubleAnimation(fromOpacity, toOpacity, new Duration(TimeSpan.FromMilliseconds(durationTicks)));
+            DoubleAnimation doubleAnimation = new DoubleAnimation(fromOpacity, toOpacity, new Duration(TimeSpan.FromMilliseconds(durationMilliseconds)));
             Storyboard.SetTargetProperty(doubleAnimation, new PropertyPath(UIElement.OpacityProperty));
             Storyboard.SetTargetName(doubleAnimation, "UIGrid");
             storyboard.Children.Add(doubleAnimation);
@@ -544,13 +527,12 @@ namespace Ralvanex.Products.SmartSignage
         /// </summary>
         private static IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
-            int num = msg;
-            if (num == 70 && Mouse.LeftButton != MouseButtonState.Pressed)
+            if (msg == 70 && Mouse.LeftButton != MouseButtonState.Pressed)
             {
-                WinUser.WINDOWPOS rectProc = (WinUser.WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WinUser.WINDOWPOS));
+                WinUser.WINDOWPOS windowPos = (WinUser.WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WinUser.WINDOWPOS));
                 // A position that would place the top edge above the screen's top is adjusted only
                 // when the style test below fails for this window.
-                if (rectProc.y < 0)
+                if (windowPos.y < 0)
                 {
                     WinUser.WINDOWINFO windowInfo = default(WinUser.WINDOWINFO);
                     windowInfo.cbSize = (uint)Marshal.SizeOf(windowInfo);
@@ -560,8 +542,8 @@ namespace Ralvanex.Products.SmartSignage
                     // rest of the change goes ahead.
                     if ((windowInfo.dwStyle & 16777216u) != 16777216u)
                     {
-                        rectProc.flags |= 2;
-                        Marshal.StructureToPtr(rectProc, lParam, false);
+                        windowPos.flags |= 2;
+                        Marshal.StructureToPtr(windowPos, lParam, false);
                     }
                 }
             }
