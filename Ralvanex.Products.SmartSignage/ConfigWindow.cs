@@ -64,7 +64,6 @@ namespace Ralvanex.Products.SmartSignage
       // Version details are read from the running executable.
       var winAppPath = BasicConfig.GetCurrentAppPath();
       var info = FileVersionInfo.GetVersionInfo(winAppPath);
-      var fileVer = info.FileVersion;
       var company = "サンプル株式会社";
       var o = new
       {
@@ -630,14 +629,14 @@ namespace Ralvanex.Products.SmartSignage
     private string GetApplicationReferenceFilePath()
     {
       string path = Environment.GetFolderPath (System.Environment.SpecialFolder.Programs);
-      var p2 = "Ralvanex";
-      path = System.IO.Path.Combine(path, p2);
+      var companyName = "Ralvanex";
+      path = System.IO.Path.Combine(path, companyName);
 
-      var p3 = "SmartSignage";
-      path = System.IO.Path.Combine(path, p3);
+      var productName = "SmartSignage";
+      path = System.IO.Path.Combine(path, productName);
 
-      var p4 = p3 + ".appref-ms";
-      path = System.IO.Path.Combine(path, p4);
+      var fileName = productName + ".appref-ms";
+      path = System.IO.Path.Combine(path, fileName);
       return path;
     }
 
@@ -647,8 +646,8 @@ namespace Ralvanex.Products.SmartSignage
     private string GetStartupFilePathForAppRef()
     {
       string path = Environment.GetFolderPath(System.Environment.SpecialFolder.Startup);
-      var p2 = System.IO.Path.GetFileName(this.GetApplicationReferenceFilePath());
-      path = System.IO.Path.Combine(path, p2);
+      var fileName = System.IO.Path.GetFileName(this.GetApplicationReferenceFilePath());
+      path = System.IO.Path.Combine(path, fileName);
 
       return path;
     }

@@ -322,10 +322,10 @@ namespace Ralvanex.Products.SmartSignage
             {
                 // A cleared selection gives null here, and the message line then keeps its last
                 // text.
-                DialogFolderInfo DialogFolderInfo = listBox.SelectedItem as DialogFolderInfo;
-                if (DialogFolderInfo != null)
+                DialogFolderInfo folderInfo = listBox.SelectedItem as DialogFolderInfo;
+                if (folderInfo != null)
                 {
-                    this.messageBox.Text = DialogFolderInfo.Name;
+                    this.messageBox.Text = folderInfo.Name;
                 }
             }
         }
