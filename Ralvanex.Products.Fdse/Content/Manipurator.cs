@@ -725,15 +725,15 @@ namespace Ralvanex.Products.Fdse.Content
             this._internalContentCounter.Stop = 0;
 
             Viewbox viewbox = new Viewbox( );
-            FukuAdd1 addon0x1 = new FukuAdd1( );
-            addon0x1.Completed += InternalContent_Completed;
+            FukuAdd1 addon = new FukuAdd1( );
+            addon.Completed += InternalContent_Completed;
             // 完了するとUserControl.ContentRendered、UserControl.Loadedが発生する
             // --> FukuAdd1から発生 --> MediaElement(その他)から...
             // --> 一番外側の...Managerクラスから...
-            addon0x1.Loaded += InternalContent_Loaded;
+            addon.Loaded += InternalContent_Loaded;
 
             viewbox.Stretch = this.DefaultStretch;
-            viewbox.Child = (UIElement)addon0x1;
+            viewbox.Child = addon;
             this.TransitionMainElement.Content = viewbox;
 
             // ステータス表示

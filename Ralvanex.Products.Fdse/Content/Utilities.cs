@@ -57,9 +57,9 @@ namespace Ralvanex.Products.Fdse.Content
                     hashString = System.BitConverter.ToString(hashBytes).Replace("-", "");
                 }
             }
-            catch(System.Exception eex)
+            catch(System.Exception ex)
             {
-                LastErrorMessage = eex.Message;
+                LastErrorMessage = ex.Message;
             }
 
             return hashString;
