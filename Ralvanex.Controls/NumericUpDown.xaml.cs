@@ -111,7 +111,7 @@ namespace Ralvanex.Controls
                     typeof(int),
                     typeof(NumericUpDown),
                     new FrameworkPropertyMetadata(
-                            (int)0,
+                            0,
                             FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
                             new PropertyChangedCallback(OnDecimalPlacesPropertyChanged),
                             new CoerceValueCallback(CoerceDecimalPlaces)
@@ -464,8 +464,7 @@ namespace Ralvanex.Controls
         /// <returns>再設定された値</returns>
         private static object CoerceMaximum(DependencyObject d, object baseValue)
         {
-            double value = (double)baseValue;
-            return value;
+            return baseValue;
         }
 
         /// <summary>
@@ -476,8 +475,7 @@ namespace Ralvanex.Controls
         /// <returns>再設定された値</returns>
         private static object CoerceMinimum(DependencyObject d, object baseValue)
         {
-            double value = (double)baseValue;
-            return value;
+            return baseValue;
         }
 
         /// <summary>
@@ -490,8 +488,7 @@ namespace Ralvanex.Controls
         {
             if(baseValue is ButtonLayouts)
             {
-                ButtonLayouts value=(ButtonLayouts)baseValue;
-                return value;
+                return baseValue;
             }
             // Any base value that is not a ButtonLayouts falls back to Right, which is also the
             // default.
@@ -520,7 +517,6 @@ namespace Ralvanex.Controls
         {
             if (baseValue is double)
             {
-                NumericUpDown control = d as NumericUpDown;
                 double value = (double)baseValue;
                 double max = (double)d.GetValue(NumericUpDown.MaximumProperty);
                 double min = (double)d.GetValue(NumericUpDown.MinimumProperty);
